@@ -1,0 +1,22 @@
+namespace MiroNex.WebJson
+{
+/// <summary>
+/// Wraps any payload together with a login and password. Both are serialised as plain fields beside
+/// Data.
+/// </summary>
+[Serializable]
+[GardalorSerializable]
+public class SerializedDataWithAuth<T>
+{
+    public SerializedDataWithAuth(string login, string password, T data)
+    {
+        Login = login;
+        Password = password;
+        Data = data;
+    }
+    
+    public string Login { get; private set; }
+    public string Password { get; private set; }
+    public T Data { get; private set; }
+}
+}

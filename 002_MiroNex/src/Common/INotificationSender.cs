@@ -1,0 +1,9 @@
+using MiroNex.ProblemsDetector;
+
+namespace MiroNex.Common
+{
+    public interface INotificationSender
+    {
+        void SendNotification(Problem notification);
+    }
+}

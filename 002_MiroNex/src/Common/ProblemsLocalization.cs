@@ -1,0 +1,35 @@
+using MiroNex.ProblemsDetector;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace MiroNex.Common
+{
+	static class ProblemsLocalization
+	{
+		public static readonly Dictionary<string, Dictionary<Guid, string>> TranslatedDescriptionsDictionary;
+		public static readonly Dictionary<string, Dictionary<Guid, string>> TranslatedSubjectsDictionary;
+
+		static ProblemsLocalization()
+		{
+			TranslatedDescriptionsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
+			TranslatedSubjectsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
+
+			var translations = File.ReadAllText("MonitoringTranlsate.json");
+			var distributions = File.ReadAllText("MonitoringSubjectTranlsate.json");
+			
+			var translationsOfDescriptions = JsonConverter.DeserializeObject<Translating>(translations);
+			var translationsOfSubjects = JsonConverter.DeserializeObject<Translating>(distributions);
+
+			foreach (var language in translationsOfDescriptions.Languages)
+			{
+				TranslatedDescriptionsDictionary[language.Locale] = language.Phrases;
+			}
+
+			foreach (var language in translationsOfSubjects.Languages)
+			{
+				TranslatedSubjectsDictionary[language.Locale] = language.Phrases;
+			}
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using MiroNex.Common;
+
+namespace MiroNex.Settings
+{
+    public class AuthProvider : IAuthProvider
+    {
+        private readonly object _saveLocker = new object();
+        
+        private AuthInfo AuthInfo { get; set; }
+        public AuthProvider()
+        {
+            lock (_saveLocker)
+            {
+                if (!File.Exists(MonitoringGlobals.AuthFileName))
+                {
+                    SaveAuthInfo("root", string.Empty);
+                    return;
+                }
+
+                try
+                {
+                    var fileText = File.ReadAllText(MonitoringGlobals.AuthFileName);
+                    AuthInfo = JsonConverter.DeserializeObject<AuthInfo>(fileText);
+                }
+                catch (Exception e)
+                {
+                    SaveAuthInfo("root", string.Empty);
+                    MonitoringLogger.ErrorLogger.Error( e, "can't read AuthInfo settings. set default value");
+                }
+            }
+        }
+
+        public bool IsUserExists(string userName, string pass,string debugInfo)
+        {
+            var authDebugInfo = $"MONITORING username={AuthInfo.UserName}, REQUEST username={userName}";
+            
+            if (AuthInfo.UserName != userName)
+            {
+                MonitoringLogger.InfoLogger.Debug($"FAIL '{debugInfo}': {authDebugInfo}");
+                return false;
+            }
+
+            if (AuthInfo.PassHash != pass)
+            {
+                MonitoringLogger.InfoLogger.Debug($"FAIL authInfo:{authDebugInfo}");
+                return false;
+            }
+
+            return true;
+        }
+
+        public void SaveAuthInfo(string userName, string pass)
+        {
+            lock (_saveLocker)
+            {
+                pass = pass ?? string.Empty;
+
+                var debugInfo = $"SET NEW AUTH username={userName}";
+
+                MonitoringLogger.InfoLogger.Debug(debugInfo);
+
+                using (var sHa1 = new SHA1Managed())
+                {
+                    byte[] data = sHa1.ComputeHash(Encoding.UTF8.GetBytes(pass));
+                    pass = string.Join("", data.Select(b => b.ToString("x2")).ToArray());
+                }
+
+                AuthInfo = new AuthInfo(userName, pass);
+                var fileText = JsonConverter.SerializeObject(AuthInfo);
+                File.WriteAllText(MonitoringGlobals.AuthFileName, fileText);
+            }
+        }
+    }
+}

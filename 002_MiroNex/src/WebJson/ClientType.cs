@@ -1,0 +1,11 @@
+namespace MiroNex.WebJson
+{
+	public enum ClientType
+	{
+		Desktop,
+		Web,
+		Mobile,
+		Unknown ,
+		Server
+	}
+}

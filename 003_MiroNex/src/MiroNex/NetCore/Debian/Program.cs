@@ -1,0 +1,15 @@
+using Gardalor.WebApiServer.Kestrel;
+
+
+namespace MiroNex.NetCore.Debian
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            KestrelServer s = new KestrelServer();
+            // Start calls Run, so this blocks until the host shuts down.
+            s.Start(8889);
+        }
+    }
+}
