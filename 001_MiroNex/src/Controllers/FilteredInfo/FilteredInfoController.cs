@@ -5,7 +5,6 @@ using MiroNex.Common;
 using MiroNex.WebJson;
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;
-using MacroscopSdk;
 
 namespace MiroNex.Controllers.FilteredInfo
 {

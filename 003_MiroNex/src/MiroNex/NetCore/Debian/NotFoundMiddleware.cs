@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 
 
-namespace MiroNex.NetCore.Debian
+namespace MiroNex.Middleware
 
 {
     class NotFoundMiddleware
