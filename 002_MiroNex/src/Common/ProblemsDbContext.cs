@@ -7,7 +7,7 @@ namespace MiroNex.Common
 	{
 		public DbSet<Problem> Problems { get; set; }
 		protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
-			=> optionsBuilder.UseSqlite("Filename=MiroNexJournal.db");
+			=> optionsBuilder.UseSqlite($"Filename={MonitoringGlobals.DbFile}");
 
 		// The description arguments are kept as JSON text.
 		protected override void OnModelCreating(ModelBuilder modelBuilder)

@@ -15,8 +15,8 @@ namespace MiroNex.Common
 			TranslatedDescriptionsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
 			TranslatedSubjectsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
 
-			var translations = File.ReadAllText("MonitoringTranlsate.json");
-			var distributions = File.ReadAllText("MonitoringSubjectTranlsate.json");
+			var translations = File.ReadAllText(MonitoringGlobals.MonitoringTranslatingFile);
+			var distributions = File.ReadAllText(MonitoringGlobals.MonitoringSubjectTranslatingFile);
 			
 			var translationsOfDescriptions = JsonConverter.DeserializeObject<Translating>(translations);
 			var translationsOfSubjects = JsonConverter.DeserializeObject<Translating>(distributions);

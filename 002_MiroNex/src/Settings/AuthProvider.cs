@@ -16,7 +16,7 @@ namespace MiroNex.Settings
         {
             lock (_saveLocker)
             {
-                if (!File.Exists(MonitoringGlobals.AuthFileName))
+                if (!File.Exists(MonitoringGlobals.AuthFile))
                 {
                     SaveAuthInfo("root", string.Empty);
                     return;
@@ -24,7 +24,7 @@ namespace MiroNex.Settings
 
                 try
                 {
-                    var fileText = File.ReadAllText(MonitoringGlobals.AuthFileName);
+                    var fileText = File.ReadAllText(MonitoringGlobals.AuthFile);
                     AuthInfo = JsonConverter.DeserializeObject<AuthInfo>(fileText);
                 }
                 catch (Exception e)
@@ -72,7 +72,7 @@ namespace MiroNex.Settings
 
                 AuthInfo = new AuthInfo(userName, pass);
                 var fileText = JsonConverter.SerializeObject(AuthInfo);
-                File.WriteAllText(MonitoringGlobals.AuthFileName, fileText);
+                FileTransactionUtils.WriteAllBytes(MonitoringGlobals.AuthFile, Encoding.UTF8.GetBytes(fileText));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 namespace MiroNex.Settings
 {
@@ -77,7 +78,7 @@ namespace MiroNex.Settings
                 new List<MonitoringStructureInfo>(),
                 string.Empty);
 
-            if (!File.Exists("MiroNexSettings.json"))
+            if (!File.Exists(MonitoringGlobals.SettingsFile))
             {
                 MonitoringLogger.InfoLogger.Info($"Settings NOT EXIST, create new: {Common.JsonConverter.SerializeObject(settings)}");
                 return settings;
@@ -85,7 +86,7 @@ namespace MiroNex.Settings
 
             try
             {
-                string jsonResult = File.ReadAllText("MiroNexSettings.json");
+                string jsonResult = File.ReadAllText(MonitoringGlobals.SettingsFile);
                 settings = Common.JsonConverter.DeserializeObject<Settings>(jsonResult);
                 MonitoringLogger.InfoLogger.Info("Read settings");
             }
@@ -102,7 +103,7 @@ namespace MiroNex.Settings
             try
             {
                 string jsonResult = Common.JsonConverter.SerializeObject(_settings);
-                File.WriteAllText("MiroNexSettings.json", jsonResult);
+                Common.FileTransactionUtils.WriteAllBytes(MonitoringGlobals.SettingsFile, Encoding.UTF8.GetBytes(jsonResult));
             }
             catch (Exception e)
             {
