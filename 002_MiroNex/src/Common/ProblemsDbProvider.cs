@@ -66,21 +66,24 @@ namespace MiroNex.Common
 					query = query.Where(problem => problem.TimeUtc < maxTimeUtc);
 
 				if (filterProblemExist)
-					query = query.Where(problem => problemFilter.ProblemId == problem.ProblemId.ToString());
+				{
+					var problemId = Guid.Parse(problemFilter.ProblemId);
+					query = query.Where(problem => problemId == problem.ProblemId);
+				}
 
 				if (filterIndexExist)
 					query = query.Where(problem => problem.AutoIncId < problemFilter.LastIndex);
 
 				if (filterServerExist)
 				{
-					var serversIds = problemFilter.Servers;
-					query = query.Where(problem => serversIds.Contains(problem.ServerId.ToString()));
+					var serversIds = problemFilter.Servers.ConvertAll(Guid.Parse);
+					query = query.Where(problem => serversIds.Contains(problem.ServerId));
 				}
 
 				if (filterCamerasExist)
 				{
-					var camerasIds = problemFilter.Cameras;
-					query = query.Where(problem => camerasIds.Contains(problem.CameraId.ToString()));
+					var camerasIds = problemFilter.Cameras.ConvertAll(Guid.Parse);
+					query = query.Where(problem => camerasIds.Contains(problem.CameraId));
 				}
 
 				query = query.OrderByDescending(x => x.TimeUtc).ThenBy(x => x.AutoIncId).Take(problemFilter.Count);
