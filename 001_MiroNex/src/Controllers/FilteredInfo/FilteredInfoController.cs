@@ -67,7 +67,7 @@ namespace MiroNex.Controllers.FilteredInfo
             // lists keep the same set of channels.
             foreach (var server in fullMonitoringInfo.Servers)
             {
-                server.ServerInfo.Cameras = server.ServerInfo.Cameras.IntersectBy(availableChannels, channel => channel.Id)
+                server.ServerInfo?.Cameras = server.ServerInfo.Cameras.IntersectBy(availableChannels, channel => channel.Id)
                     .ToList();
 
                 server.Cameras = server.Cameras.IntersectBy(availableChannels, channel => channel.Id).ToList();
