@@ -48,7 +48,7 @@ namespace MiroNex.ProblemsDetector
                     MonitoringLogger.ProblemsLogger.Info($"UNKNOWN MONITORING STATUS: {ServerId}");
                 }
 
-                _lastEmptyDateTime = DateTime.UtcNow;
+                if (_lastEmptyDateTime == DateTime.MaxValue) _lastEmptyDateTime = DateTime.Now;
             }
             else
             {
