@@ -25,14 +25,13 @@ public class StartTests
     {
         using var host = new MiroNexHost();
         var client = host.Client();
-        var rootQuery = $"login=root&pass={MiroNexHost.EmptyPassHash}";
 
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/CheckAuthInfo?{rootQuery}")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/CheckAuthInfo?{MiroNexHost.Root}")).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync($"/api/CheckAuthInfo?login=root&pass={MiroNexHost.Sha1("x")}")).StatusCode);
 
-        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/SetAuth?{rootQuery}&newLogin=admin&newPass=secret")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/SetAuth?{MiroNexHost.Root}&newLogin=admin&newPass=secret")).StatusCode);
 
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/CheckAuthInfo?login=admin&pass={MiroNexHost.Sha1("secret")}")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync($"/api/CheckAuthInfo?{rootQuery}")).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync($"/api/CheckAuthInfo?{MiroNexHost.Root}")).StatusCode);
     }
 }
