@@ -12,6 +12,12 @@ public class ProblemTests
     static async Task<int> Count(HttpClient client, Guid server, Guid problem) =>
         (await Journal(client, new { Servers = new[] { server }, ProblemId = problem })).Count;
 
+    static Task PushFor(HttpClient client, object push, double seconds)
+    {
+        var end = DateTime.Now.AddSeconds(seconds);
+        return Until(() => Task.FromResult(DateTime.Now > end), client, push);
+    }
+
     [Fact]
     public async Task ComputerAndCameraProblemsAreFoundAndReleased()
     {
@@ -24,18 +30,15 @@ public class ProblemTests
 
         // A camera error is journaled once while it lasts, and again once it has been released.
         await Until(async () => await Count(client, server, ProblemIdentifiers.MainVideoErrorId) == 1, client, failing);
-        await Task.Delay(1500);
-        await SendPush(client, failing);
+        await PushFor(client, failing, 2);
         Assert.Equal(1, await Count(client, server, ProblemIdentifiers.MainVideoErrorId));
-        await Until(async () => true, client, working);
-        await Task.Delay(1500);
+        await PushFor(client, working, 2);
         await Until(async () => await Count(client, server, ProblemIdentifiers.MainVideoErrorId) == 2, client, failing);
 
         // Likewise a computer that stops pushing, then pushes again and stops again.
         Assert.Equal(0, await Count(client, server, ProblemIdentifiers.ComputerNotResponsingId));
         await Until(async () => await Count(client, server, ProblemIdentifiers.ComputerNotResponsingId) == 1);
-        await Until(async () => true, client, working);
-        await Task.Delay(1500);
+        await SendPush(client, working);
         await Until(async () => await Count(client, server, ProblemIdentifiers.ComputerNotResponsingId) == 2);
     }
 
@@ -51,7 +54,8 @@ public class ProblemTests
         // alternative stream.
         var push = Push(pushing, new() { [camera] = "ErrorAlt" });
         await Until(async () => await Count(client, pushing, ProblemIdentifiers.AltVideoErrorId) == 1, client, push);
-        await Until(async () => await Count(client, silent, ProblemIdentifiers.ComputerNotResponsingId) == 1);
+        await Until(async () => await Count(client, silent, ProblemIdentifiers.ComputerNotResponsingId) == 1, client, push);
+        await SendPush(client, push);
 
         var both = new[] { pushing, silent };
         var all = await Journal(client, new { Servers = both, LanguageLocale = "en" });
