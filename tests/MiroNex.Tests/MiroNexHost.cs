@@ -5,7 +5,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Hosting;
 using Xunit;
 
@@ -15,7 +14,8 @@ namespace MiroNex.Tests;
 
 /// <summary>
 /// The program as it starts (Program, then Startup), on a test server. A fresh host starts with no
-/// settings, login or journal left from an earlier start; a restart keeps them.
+/// settings or login left from an earlier start; a restart keeps them. The journal is shared: the
+/// detectors of earlier hosts go on writing to it, so each test looks only at its own new servers.
 /// </summary>
 public class MiroNexHost : WebApplicationFactory<Program>
 {
@@ -28,8 +28,7 @@ public class MiroNexHost : WebApplicationFactory<Program>
     public MiroNexHost(bool fresh = true)
     {
         if (!fresh) return;
-        SqliteConnection.ClearAllPools();
-        foreach (var file in new[] { "MiroNexAuth.json", "MiroNexSettings.json", "MiroNexJournal.db", "MiroNexJournal.db-wal", "MiroNexJournal.db-shm" })
+        foreach (var file in new[] { "MiroNexAuth.json", "MiroNexSettings.json" })
             File.Delete(Path.Combine(AppContext.BaseDirectory, file));
     }
 
