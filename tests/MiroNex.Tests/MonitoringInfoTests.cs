@@ -58,6 +58,10 @@ public class MonitoringInfoTests
         Assert.Equal(kept.ToString(), (string)pushed["Cameras"]!.AsArray().Single()!["Id"]!);
         Assert.Equal(kept.ToString(), (string)pushed["ServerInfo"]!["Cameras"]!.AsArray().Single()!["Id"]!);
         Assert.Null(byChannel.Single(s => (string)s!["ServerId"]! == silent.ToString())!["ServerInfo"]);
+        // The stored state stays whole: the overview still shows both cameras.
+        var whole = (await GetJson(client, $"/api/GetAllInfo?{Root}"))["Servers"]!.AsArray().Single(s => (string)s!["ServerId"]! == pushing.ToString())!;
+        Assert.Equal(2, whole["Cameras"]!.AsArray().Count);
+        Assert.Equal(2, whole["ServerInfo"]!["Cameras"]!.AsArray().Count);
 
         Assert.Equal(2, (await Filtered(new { })).Count);
     }

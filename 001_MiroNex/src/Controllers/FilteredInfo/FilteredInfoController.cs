@@ -64,8 +64,11 @@ namespace MiroNex.Controllers.FilteredInfo
             var availableChannels = filteredInfoRequestParams.AvailableChannels;
 
             // Both camera lists are cut to the requested channel ids, matched by Id, so the two
-            // lists keep the same set of channels.
-            foreach (var server in fullMonitoringInfo.Servers)
+            // lists keep the same set of channels. They are cut on copies of the answer's servers,
+            // so the stored state keeps all its cameras.
+            filteredMonitoringInfo = new TotalMonitoringInfo(JsonConverter.DeserializeObject<List<WorkstationInfo>>(
+                JsonConverter.SerializeObject(filteredMonitoringInfo.Servers)));
+            foreach (var server in filteredMonitoringInfo.Servers)
             {
                 server.ServerInfo?.Cameras = server.ServerInfo.Cameras.IntersectBy(availableChannels, channel => channel.Id)
                     .ToList();
