@@ -28,8 +28,8 @@ public class MiroNexHost : WebApplicationFactory<Program>
     public MiroNexHost(bool fresh = true)
     {
         if (!fresh) return;
-        foreach (var file in new[] { "MiroNexAuth.json", "MiroNexSettings.json" })
-            File.Delete(Path.Combine(AppContext.BaseDirectory, file));
+        File.Delete(MonitoringGlobals.AuthFile);
+        File.Delete(MonitoringGlobals.SettingsFile);
     }
 
     /// <summary>

@@ -72,7 +72,7 @@ public class SettingsTests
     }
 
     static Dictionary<Guid, Guid[]> ReadSystems() =>
-        JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "MiroNexSettings.json")))!["MonitoringServersInfo"]!.AsArray()
+        JsonNode.Parse(File.ReadAllText(MonitoringGlobals.SettingsFile))!["MonitoringServersInfo"]!.AsArray()
             .ToDictionary(s => Guid.Parse((string)s!["SystemId"]!),
                 s => s!["Servers"]!.AsArray().Select(server => Guid.Parse((string)server!["ServerId"]!)).ToArray());
 
