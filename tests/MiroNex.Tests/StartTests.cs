@@ -34,4 +34,15 @@ public class StartTests
         Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/api/CheckAuthInfo?login=admin&pass={MiroNexHost.Sha1("secret")}")).StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync($"/api/CheckAuthInfo?{MiroNexHost.Root}")).StatusCode);
     }
+
+    [Fact]
+    public async Task AnUnreadableLoginFileLetsNobodyInAndIsKept()
+    {
+        using var host = new MiroNexHost();
+        const string cutOff = "{\"UserName\":\"admin\",\"PassHash\":\"3c";
+        File.WriteAllText(MonitoringGlobals.AuthFile, cutOff);
+
+        Assert.Equal(HttpStatusCode.Unauthorized, (await host.Client().GetAsync($"/api/CheckAuthInfo?{MiroNexHost.Root}")).StatusCode);
+        Assert.Equal(cutOff, File.ReadAllText(MonitoringGlobals.AuthFile));
+    }
 }

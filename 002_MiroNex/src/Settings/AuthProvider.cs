@@ -29,17 +29,16 @@ namespace MiroNex.Settings
                 }
                 catch (Exception e)
                 {
-                    SaveAuthInfo("root", string.Empty);
-                    MonitoringLogger.ErrorLogger.Error( e, "can't read AuthInfo settings. set default value");
+                    MonitoringLogger.ErrorLogger.Error( e, "can't read AuthInfo settings. no login is accepted until the file is mended or removed");
                 }
             }
         }
 
         public bool IsUserExists(string userName, string pass,string debugInfo)
         {
-            var authDebugInfo = $"MONITORING username={AuthInfo.UserName}, REQUEST username={userName}";
+            var authDebugInfo = $"MONITORING username={AuthInfo?.UserName}, REQUEST username={userName}";
             
-            if (AuthInfo.UserName != userName)
+            if (AuthInfo == null || AuthInfo.UserName != userName)
             {
                 MonitoringLogger.InfoLogger.Debug($"FAIL '{debugInfo}': {authDebugInfo}");
                 return false;
