@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json.Nodes;
+using MiroNex.Settings;
 using Xunit;
 using static MiroNex.Tests.MiroNexHost;
 
@@ -69,6 +70,31 @@ public class SettingsTests
         systems = ReadSystems();
         Assert.Equal(new[] { systemB, systemC }.Order(), systems.Keys.Order());
         Assert.Equal(new[] { s1 }, systems[systemC]);
+    }
+
+    [Fact]
+    public async Task LookupsWhileSystemsAreSavedSeeWholeLists()
+    {
+        // Built as Startup registers it, without a host whose detector would journal the servers.
+        File.Delete(MonitoringGlobals.SettingsFile);
+        var structure = new MonitoringStructureProvider(new SettingsProvider());
+        // A large system to look through, and another one saved again and again meanwhile.
+        var servers = Enumerable.Range(0, 300).Select(i => new MonitoringServerInfo($"s{i}", "10.2.1.1", Guid.NewGuid(),
+            new List<MonitoringCameraInfo> { new("cam", "10.2.1.2", Guid.NewGuid()) })).ToList();
+        structure.SaveMonitoringServers(new MonitoringStructureInfo(Guid.NewGuid(), servers));
+
+        var saving = true;
+        var lookups = new Func<Guid, string>[] { structure.GetServerNameById, structure.GetCameraNameById }.Select(lookup => Task.Run(() =>
+        {
+            while (Volatile.Read(ref saving))
+                lookup(Guid.NewGuid());
+        })).ToArray();
+        var system = Guid.NewGuid();
+        for (var i = 0; i < 20; i++)
+            structure.SaveMonitoringServers(new MonitoringStructureInfo(system,
+                new List<MonitoringServerInfo> { new($"saved{i}", "10.2.1.3", Guid.NewGuid(), new List<MonitoringCameraInfo>()) }));
+        Volatile.Write(ref saving, false);
+        await Task.WhenAll(lookups);
     }
 
     static Dictionary<Guid, Guid[]> ReadSystems() =>

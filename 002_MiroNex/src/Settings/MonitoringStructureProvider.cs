@@ -179,34 +179,40 @@ namespace MiroNex.Settings
 
         private MonitoringServerInfo GetServer(Guid id)
         {
-            foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+            lock (_locker)
             {
-                foreach (var oldMonitoringServerInfo in oldMonitoringStructureInfo.Servers)
+                foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
                 {
-                    if (oldMonitoringServerInfo.ServerId == id)
-                        return oldMonitoringServerInfo;
+                    foreach (var oldMonitoringServerInfo in oldMonitoringStructureInfo.Servers)
+                    {
+                        if (oldMonitoringServerInfo.ServerId == id)
+                            return oldMonitoringServerInfo;
+                    }
                 }
-            }
 
-            return null;
+                return null;
+            }
         }
 
         private MonitoringCameraInfo GetCamera(Guid id)
         {
-            foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+            lock (_locker)
             {
-                foreach (var serverProblemInfo in oldMonitoringStructureInfo.Servers)
+                foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
                 {
-                    //camera
-                    foreach (var cameraProblemInfo in serverProblemInfo.CameraInfos)
+                    foreach (var serverProblemInfo in oldMonitoringStructureInfo.Servers)
                     {
-                        if (cameraProblemInfo.CameraId == id)
-                            return cameraProblemInfo;
+                        //camera
+                        foreach (var cameraProblemInfo in serverProblemInfo.CameraInfos)
+                        {
+                            if (cameraProblemInfo.CameraId == id)
+                                return cameraProblemInfo;
+                        }
                     }
                 }
-            }
 
-            return null;
+                return null;
+            }
         }
 
         private void SaveMonitoringServersInternal(MonitoringStructureInfo monitoringStructure)
