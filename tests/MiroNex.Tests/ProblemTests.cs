@@ -111,7 +111,8 @@ public class ProblemTests
         var client = host.Client();
         await client.PostAsync($"/api/emailsettings?{Root}", Json(new
         {
-            SmtpAuthorizationType = 2, AddressFrom = "mironex@mironex.test", AddressTo = "ops@mironex.test",
+            // A malformed entry in the list keeps the mail from none of the others.
+            SmtpAuthorizationType = 2, AddressFrom = "mironex@mironex.test", AddressTo = "ops, ops@mironex.test",
             SmtpServerAddress = "127.0.0.1", SmtpServerPort = smtp.Configuration.Port, MailLocale = "en", SendServerErrors = true
         }));
         var server = Guid.NewGuid();

@@ -119,9 +119,9 @@ namespace MiroNex.Common
             var addressees = SplitAddresses(settings.AdressTo);
             foreach (var addressTo in addressees)
             {
-                var mailMessage = CreateNotificationMessage(notification, settings.AdressFrom, addressTo);
                 try
                 {
+                    var mailMessage = CreateNotificationMessage(notification, settings.AdressFrom, addressTo);
                     MonitoringLogger.InfoLogger.Info("sending email to " + addressTo);
                     using (var client = new SmtpClient())
                     {
@@ -163,16 +163,19 @@ namespace MiroNex.Common
                         json = JsonConverter.SerializeObject(body);
                     }
 
-                    response = SendGoogleRequest(url, _actualAccessToken, json);
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    using (response = SendGoogleRequest(url, _actualAccessToken, json))
                     {
-                        continue;
+                        if (response.StatusCode == HttpStatusCode.OK)
+                        {
+                            continue;
+                        }
+                        MonitoringLogger.ErrorLogger.Error("Failed to send email (Google) to " + addressTo + 
+                                                           $"status code = {response.StatusCode}");
                     }
-                    MonitoringLogger.ErrorLogger.Error("Failed to send email (Google) to " + addressTo + 
-                                                       $"status code = {response.StatusCode}");
                 }
                 catch (Exception e)
                 {
+                    (e as WebException)?.Response?.Dispose();
                     MonitoringLogger.ErrorLogger.Error($"Failed to send email (Google) to {addressTo}, ex={e}");
                 }
             }
