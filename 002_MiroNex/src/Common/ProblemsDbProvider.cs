@@ -86,7 +86,7 @@ namespace MiroNex.Common
 					query = query.Where(problem => camerasIds.Contains(problem.CameraId));
 				}
 
-				query = query.OrderByDescending(x => x.TimeUtc).ThenBy(x => x.AutoIncId).Take(problemFilter.Count);
+				query = query.OrderByDescending(x => x.TimeUtc).ThenByDescending(x => x.AutoIncId).Take(problemFilter.Count);
 
 				return await query.ToListAsync();
 			}

@@ -70,6 +70,8 @@ namespace MiroNex.ProblemsDetector
 
         public bool Equals(Problem other)
         {
+            if (other == null)
+                return false;
             if (!AutoIncId.Equals(other.AutoIncId))
                 return false;
             if (!Id.Equals(other.Id))
@@ -82,6 +84,8 @@ namespace MiroNex.ProblemsDetector
                 return false;
             if (!ProblemId.Equals(other.ProblemId))
                 return false;
+            if (NotLocalizedArgs == null || other.NotLocalizedArgs == null)
+                return NotLocalizedArgs == other.NotLocalizedArgs;
             if (NotLocalizedArgs.Length != other.NotLocalizedArgs.Length)
                 return false;
 
