@@ -23,15 +23,16 @@ namespace Gardalor.WebApiServer.Kestrel
             _kestrelServer = new WebHostBuilder().UseKestrel().UseUrls(url).UseContentRoot(Directory.GetCurrentDirectory())
                 .UseStartup<Startup>()
                 .Build();
-            // Run blocks until the host stops, so the flag below is set only afterwards.
-            _kestrelServer.Run();
-
+            // Run blocks until the host stops, so the flag is set first: Stop, called from another
+            // thread meanwhile, then finds the server running.
             _isKestrelWorking = true;
+
+            _kestrelServer.Run();
         }
 
         public void Stop()
         {
-            // Does nothing unless a Start call has returned.
+            // Does nothing unless Start has built the host.
             if (!_isKestrelWorking)
                 return;
 
