@@ -141,7 +141,7 @@ namespace MiroNex.Common
 
             if (OperatingSystem.IsWindows())
             {
-                str1 = "Global/" + str1;
+                str1 = "Global\\" + str1;
             }
             else
             {
