@@ -22,8 +22,9 @@ public class MiroNexHost : WebApplicationFactory<Program>
     public static readonly string EmptyPassHash = Sha1(string.Empty);
     public static readonly string Root = $"login=root&pass={EmptyPassHash}";
 
-    // Agents are taken as silent after a second, so that the detector's delays pass in seconds.
-    static MiroNexHost() => MonitoringGlobals.MaxAgentPushPeriodMs = 1000;
+    // Agents are taken as silent after two seconds, so that the detector's delays pass in seconds
+    // and still stand well above its one-second cycle.
+    static MiroNexHost() => MonitoringGlobals.MaxAgentPushPeriodMs = 2000;
 
     public MiroNexHost(bool fresh = true)
     {
