@@ -2,7 +2,6 @@ using NLog;
 using NLog.Layouts;
 using NLog.Targets;
 using NLog.Config;
-using Colors = NLog.Targets.ConsoleOutputColor;
 using System.Text;
 
 namespace MiroNex;
@@ -15,20 +14,19 @@ public static class MonitoringLogger
     /// </summary>
     public static void CreateLogger()
     {
-        var currentSession = "Logs_";
+        var logsFolderPrefix = "Logs_";
         const string dateFormat = "yyyy-MM-dd#HH_mm_ss";
         var dateFormatLayout = $"{{0:{dateFormat}}}";
         // On Linux, logs go next to the executable. Elsewhere they go under the shared application
         // data folder.
         var programDataRoot = OperatingSystem.IsLinux() ? AppDomain.CurrentDomain.BaseDirectory
             : Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-        var basePath = Path.Combine(programDataRoot, "Brirarel");
-        var brandPath = Path.Combine(basePath, currentSession + MonitoringGlobals.AppName);
+        var brandPath = Path.Combine(programDataRoot, MonitoringGlobals.Brand);
+        var appLogsPath = Path.Combine(brandPath, logsFolderPrefix + MonitoringGlobals.AppName);
         // Each start gets its own folder named by its start time. MaxArchiveFiles therefore limits
         // files only inside one run's folder, and folders from earlier runs are never removed
         // here.
-        var sessionStartPath = Path.Combine(brandPath, string.Format(dateFormatLayout, DateTime.Now));
-        var logDir = sessionStartPath;
+        var logDir = Path.Combine(appLogsPath, string.Format(dateFormatLayout, DateTime.Now));
         // The colons in the time format are escaped because an unescaped colon would end the date
         // renderer's option.
         const string layout = "[${date:format=yyyy-MM-dd HH\\:mm\\:ss.fff} ${level}] ${message}";
@@ -36,9 +34,9 @@ public static class MonitoringLogger
         var config = new LoggingConfiguration();
 
         // The "*" rule sends every logger to the console at Trace and above.
-        var fileConsolelog = new ColoredConsoleTarget { Layout = layout };
-        config.AddTarget("console", fileConsolelog);
-        var ruleConsole = new LoggingRule("*", LogLevel.Trace, fileConsolelog);
+        var consoleLog = new ColoredConsoleTarget { Layout = layout };
+        config.AddTarget("console", consoleLog);
+        var ruleConsole = new LoggingRule("*", LogLevel.Trace, consoleLog);
         config.LoggingRules.Add(ruleConsole);
 
         const string infoLog = "InfoLog.log";
@@ -52,8 +50,8 @@ public static class MonitoringLogger
         config.AddTarget("info", fileInfolog);
         // Rules match by logger name, so only InfoLogger reaches this file. Each file keeps 5
         // archives and rolls daily or when it passes 1048576 bytes (1 MiB).
-        var rule2 = new LoggingRule("info", LogLevel.Debug, fileInfolog);
-        config.LoggingRules.Add(rule2);
+        var ruleInfo = new LoggingRule("info", LogLevel.Debug, fileInfolog);
+        config.LoggingRules.Add(ruleInfo);
 
         const string errorLog = "Error.log";
         var fullErrorPath = Path.Combine(logDir, errorLog);
@@ -66,8 +64,8 @@ public static class MonitoringLogger
         config.AddTarget("error", fileErrorlog);
         // Takes only the "error" logger at Error level and writes the exception's full text after
         // each line.
-        var rule3 = new LoggingRule("error", LogLevel.Error, fileErrorlog);
-        config.LoggingRules.Add(rule3);
+        var ruleError = new LoggingRule("error", LogLevel.Error, fileErrorlog);
+        config.LoggingRules.Add(ruleError);
 
         const string problemLog = "Problems.log";
         var fullProblemPath = Path.Combine(logDir, problemLog);
@@ -78,8 +76,8 @@ public static class MonitoringLogger
         fileProblemsLog.Encoding = Encoding.UTF8;
 
         config.AddTarget("problem", fileProblemsLog);
-        var rule4 = new LoggingRule("problem", LogLevel.Debug, fileProblemsLog);
-        config.LoggingRules.Add(rule4);
+        var ruleProblems = new LoggingRule("problem", LogLevel.Debug, fileProblemsLog);
+        config.LoggingRules.Add(ruleProblems);
 
         LogManager.Configuration = config;
     }

@@ -24,7 +24,7 @@ namespace MiroNex.Common
                 // processes waits on the same mutex.
                 using (var mut = new Mutex(false, GetMutexStr(filePath)))
                 {
-                    bool hasHundle = false;
+                    bool hasHandle = false;
 
                     try
                     {
@@ -33,7 +33,7 @@ namespace MiroNex.Common
                             // Waits up to 30 seconds. On timeout the write is skipped and the
                             // method returns false.
                             if (mut.WaitOne(TimeSpan.FromSeconds(30), false))
-                                hasHundle = true;
+                                hasHandle = true;
                             else
                                 MonitoringLogger.ErrorLogger.Error("Failed to block mutex file " + filePath);
                         }
@@ -42,9 +42,9 @@ namespace MiroNex.Common
                             MonitoringLogger.ErrorLogger.Error(amex, "Abandonedmutexexception mutex, file " + filePath);
                             // An abandoned mutex is still owned by this thread, so the write goes
                             // ahead and the mutex must be released.
-                            hasHundle = true;
+                            hasHandle = true;
                         }
-                        if (hasHundle)
+                        if (hasHandle)
                         {
                             try
                             {
@@ -104,7 +104,7 @@ namespace MiroNex.Common
                     {
                         // The mutex is released only if this thread owns it, because releasing an
                         // unowned mutex throws.
-                        if (hasHundle)
+                        if (hasHandle)
                             mut.ReleaseMutex();
                     }
                 }
@@ -134,21 +134,21 @@ namespace MiroNex.Common
         /// Colons and backslashes are replaced so the path can serve as a mutex name. Off Windows,
         /// every slash also becomes an underscore.
         /// </summary>
-        private static string GetMutexStr(string str)
+        private static string GetMutexStr(string filePath)
         {
-            var str1 = str.Replace(":", "_");
-            str1 = str1.Replace("\\", "/");
+            var mutexName = filePath.Replace(":", "_");
+            mutexName = mutexName.Replace("\\", "/");
 
             if (OperatingSystem.IsWindows())
             {
-                str1 = "Global\\" + str1;
+                mutexName = "Global\\" + mutexName;
             }
             else
             {
-                str1 = str1.Replace("/", "_");
+                mutexName = mutexName.Replace("/", "_");
             }
 
-            return str1;
+            return mutexName;
         }
     }
 }

@@ -20,10 +20,10 @@ namespace MiroNex.Common
 				var cameras = new List<MonitoringCamera>();
 				var allCamerasIds = _monitoringStructureProvider.GetCamerasByServerId(id);
 				
-				foreach (var camerassId in allCamerasIds)
+				foreach (var cameraId in allCamerasIds)
 				{
-					var cameraName = _monitoringStructureProvider.GetCameraNameById(camerassId);	
-					cameras.Add(new MonitoringCamera(camerassId, cameraName));
+					var cameraName = _monitoringStructureProvider.GetCameraNameById(cameraId);	
+					cameras.Add(new MonitoringCamera(cameraId, cameraName));
 				}
 
 				var oneWorkstationInfo = new WorkstationInfo(cameras, null, id, name, string.Empty, DateTime.MaxValue, null);
@@ -58,10 +58,10 @@ namespace MiroNex.Common
 				var camerasInfo = new List<MonitoringCamera>();
 				var camerasIds = _monitoringStructureProvider.GetCamerasByServerId(oneWorkstationInfo.ServerId);
 
-				foreach (var camerasId in camerasIds)
+				foreach (var cameraId in camerasIds)
 				{
-					var cameraName = _monitoringStructureProvider.GetCameraNameById(camerasId);
-					camerasInfo.Add(new MonitoringCamera(camerasId, cameraName));					
+					var cameraName = _monitoringStructureProvider.GetCameraNameById(cameraId);
+					camerasInfo.Add(new MonitoringCamera(cameraId, cameraName));					
 				}
 				oneWorkstationInfo.Cameras = camerasInfo;
 				

@@ -63,9 +63,9 @@ namespace MiroNex.Settings
 
                 MonitoringLogger.InfoLogger.Debug(debugInfo);
 
-                using (var sHa1 = new SHA1Managed())
+                using (var sha1 = new SHA1Managed())
                 {
-                    byte[] data = sHa1.ComputeHash(Encoding.UTF8.GetBytes(pass));
+                    byte[] data = sha1.ComputeHash(Encoding.UTF8.GetBytes(pass));
                     pass = string.Join("", data.Select(b => b.ToString("x2")).ToArray());
                 }
 

@@ -13,21 +13,21 @@ namespace MiroNex.Windows
             var timeOut = (int)TimeSpan.FromMinutes(1).TotalMilliseconds;
             try
             {
-                using var procesZ1 = new Process();
-                procesZ1.StartInfo.UseShellExecute = false;
-                procesZ1.StartInfo.RedirectStandardOutput = true;
-                procesZ1.StartInfo.RedirectStandardInput = true;
-                procesZ1.StartInfo.RedirectStandardError = true;
-                procesZ1.EnableRaisingEvents = false;
-                procesZ1.StartInfo.CreateNoWindow = true;
-                procesZ1.StartInfo.FileName = "netsh.exe";
+                using var process = new Process();
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardInput = true;
+                process.StartInfo.RedirectStandardError = true;
+                process.EnableRaisingEvents = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.FileName = "netsh.exe";
                 // The rule is named with a _CURRENT suffix and applies only to the current
                 // firewall profile.
-                procesZ1.StartInfo.Arguments =
+                process.StartInfo.Arguments =
                     $"firewall add portopening protocol={protocol} port={port} name={ruleName}_CURRENT mode=enable profile=CURRENT scope=ALL";
-                procesZ1.Start();
+                process.Start();
                 // Success is judged only by netsh finishing in time. The exit code is not read.
-                if (!procesZ1.WaitForExit(timeOut))
+                if (!process.WaitForExit(timeOut))
                     throw new TimeoutException("Could not wait for the completion of Netsh");
             }
             catch (Exception e)

@@ -53,10 +53,10 @@ namespace MiroNex.Controllers.FilteredInfo
 
             // Servers are matched by ServerId; duplicate ids in the request have no effect. An
             // empty array yields no servers, unlike null, which keeps all servers.
-            var fileredServers = filteredInfoRequestParams.AvailableServers != null ? fullMonitoringInfo.Servers.IntersectBy(filteredInfoRequestParams.AvailableServers, server => server.ServerId)
+            var filteredServers = filteredInfoRequestParams.AvailableServers != null ? fullMonitoringInfo.Servers.IntersectBy(filteredInfoRequestParams.AvailableServers, server => server.ServerId)
                 .ToList() : fullMonitoringInfo.Servers;
 
-            var filteredMonitoringInfo = new TotalMonitoringInfo(fileredServers);
+            var filteredMonitoringInfo = new TotalMonitoringInfo(filteredServers);
 
             // With only a server list given, cameras are left as they are.
             if (filteredInfoRequestParams.AvailableChannels == null) return filteredMonitoringInfo;
