@@ -39,7 +39,7 @@ namespace MiroNex
             services.AddControllers().AddJsonOptions(options => 
                 options.JsonSerializerOptions.PropertyNamingPolicy = null)
                 .PartManager.ApplicationParts.Add(new AssemblyPart(asm));
-            services.AddDbContext<ProblemsDbContext>((Action<DbContextOptionsBuilder>)null, ServiceLifetime.Scoped, ServiceLifetime.Scoped);
+            services.AddDbContext<ProblemsDbContext>();
             services.AddRouting();
 
             builder.Populate(services);
@@ -48,9 +48,9 @@ namespace MiroNex
 
             //add problem detector
             var structureProvider = serviceProvider.Resolve<IMonitoringStructureProvider>();
-            var settingsProvider = serviceProvider.Resolve<IProblemsProvider>();
-            var problemStatisticsProvider = serviceProvider.Resolve<ITotalMonitoringInfoProvider>();
-            var problemDetector = new ProblemDetector(structureProvider,settingsProvider,problemStatisticsProvider);
+            var problemsProvider = serviceProvider.Resolve<IProblemsProvider>();
+            var totalMonitoringInfoProvider = serviceProvider.Resolve<ITotalMonitoringInfoProvider>();
+            var problemDetector = new ProblemDetector(structureProvider,problemsProvider,totalMonitoringInfoProvider);
             Task.Run(()=> problemDetector.StartChecking());
             
             return serviceProvider;

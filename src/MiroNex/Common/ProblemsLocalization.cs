@@ -15,11 +15,11 @@ namespace MiroNex.Common
 			TranslatedDescriptionsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
 			TranslatedSubjectsDictionary = new Dictionary<string, Dictionary<Guid, string>>();
 
-			var translations = File.ReadAllText(MonitoringGlobals.MonitoringTranslatingFile);
-			var distributions = File.ReadAllText(MonitoringGlobals.MonitoringSubjectTranslatingFile);
+			var descriptionsText = File.ReadAllText(MonitoringGlobals.MonitoringTranslatingFile);
+			var subjectsText = File.ReadAllText(MonitoringGlobals.MonitoringSubjectTranslatingFile);
 			
-			var translationsOfDescriptions = JsonConverter.DeserializeObject<Translating>(translations);
-			var translationsOfSubjects = JsonConverter.DeserializeObject<Translating>(distributions);
+			var translationsOfDescriptions = JsonConverter.DeserializeObject<Translating>(descriptionsText);
+			var translationsOfSubjects = JsonConverter.DeserializeObject<Translating>(subjectsText);
 
 			foreach (var language in translationsOfDescriptions.Languages)
 			{

@@ -81,14 +81,14 @@ namespace MiroNex.Controllers
             {
                 Stream requestContent = Request.Body;
                 var headers = Request.Headers;
-                string requestResult;
+                string requestBody;
                 if (headers.Values.Contains("gzip"))
                 {
                     using (var gZipStream = new GZipStream(requestContent, CompressionMode.Decompress))
                     {
                         using (var streamReader = new StreamReader(gZipStream))
                         {
-                            requestResult = await streamReader.ReadToEndAsync();
+                            requestBody = await streamReader.ReadToEndAsync();
                         }
                     }
                 }
@@ -96,10 +96,10 @@ namespace MiroNex.Controllers
                 {
                     using (var streamReader = new StreamReader(requestContent))
                     {
-                        requestResult = await streamReader.ReadToEndAsync();
+                        requestBody = await streamReader.ReadToEndAsync();
                     }
                 }
-                var data = JsonConvert.DeserializeObject<SerializedDataWithAuth<WorkstationInfo>>(requestResult);
+                var data = JsonConvert.DeserializeObject<SerializedDataWithAuth<WorkstationInfo>>(requestBody);
                 var login = data.Login;
                 var pass = data.Password;
                 var monitoringInfo = data.Data;
@@ -135,13 +135,13 @@ namespace MiroNex.Controllers
         
         [Route("SaveMonitoringServers")]
         [HttpPost]
-        public async Task<IActionResult> SaveMonitoringServers([FromBody]SerializedDataWithAuth<MonitoringStructureInfo> context)
+        public async Task<IActionResult> SaveMonitoringServers([FromBody]SerializedDataWithAuth<MonitoringStructureInfo> request)
         {
             try
             {
-                var login = context.Login;
-                var pass = context.Password;
-                var monitoringStructureInfo = context.Data;
+                var login = request.Login;
+                var pass = request.Password;
+                var monitoringStructureInfo = request.Data;
                 if (!_monitoringWebApiService.CheckAuthInfo(login, pass, nameof(SaveMonitoringServers)))
                     return Unauthorized();
                 _monitoringWebApiService.SaveMonitoringServers(monitoringStructureInfo);
@@ -274,31 +274,31 @@ namespace MiroNex.Controllers
                     SendOtherType = emailSettingsJson.SendOtherErrors,
                     SmtpAuthorizationType = smtpAuthorizationType
                 };
-                bool isAddressFromIsEmpty;
+                bool isAddressEmpty;
                 switch (smtpAuthorizationType)
                 {
                     case SmtpAuthorizationType.Google:
                         emailSettings.GoogleAddress = emailSettingsJson.OauthAddress;
                         emailSettings.GoogleRefreshToken = emailSettingsJson.OauthRefreshToken;
-                        isAddressFromIsEmpty = string.IsNullOrEmpty(emailSettings.GoogleAddress);
+                        isAddressEmpty = string.IsNullOrEmpty(emailSettings.GoogleAddress);
                         break;
                     case SmtpAuthorizationType.Yandex:
                         emailSettings.YandexAddress = emailSettingsJson.OauthAddress;
                         emailSettings.YandexRefreshToken = emailSettingsJson.OauthRefreshToken;
-                        isAddressFromIsEmpty = string.IsNullOrEmpty(emailSettings.YandexAddress);
+                        isAddressEmpty = string.IsNullOrEmpty(emailSettings.YandexAddress);
                         break;
                     case SmtpAuthorizationType.Other:
                         emailSettings.SmtpServerAdress = emailSettingsJson.SmtpServerAddress;
                         emailSettings.SmtpServerPass = emailSettingsJson.SmtpServerPass;
                         emailSettings.SmtpServerPort = emailSettingsJson.SmtpServerPort;
                         emailSettings.AdressTo = emailSettingsJson.AddressTo;
-                        isAddressFromIsEmpty = string.IsNullOrEmpty(emailSettings.AdressFrom);
+                        isAddressEmpty = string.IsNullOrEmpty(emailSettings.AdressFrom);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException($"Unknown SmtpAuthorizationType value: {smtpAuthorizationType}");
                 }
 
-                if (isAddressFromIsEmpty)
+                if (isAddressEmpty)
                     return BadRequest("Address must be specified");
                 _monitoringWebApiService.SetEmailSettings(emailSettings);
                 return Ok();

@@ -79,7 +79,7 @@ namespace MiroNex.Settings
         {
             lock (_locker)
             {
-                var monitoringServersInHeap = new HashSet<MonitoringServerInfo>(monitoringStructure.Servers);
+                var newServers = new HashSet<MonitoringServerInfo>(monitoringStructure.Servers);
 
                 var monitoringStructuresToRemove = new HashSet<MonitoringStructureInfo>();
                 //find all intersect servers in all old monitoring structures
@@ -87,7 +87,7 @@ namespace MiroNex.Settings
                 {
                     var hashSetOldMonitoringInfo = new HashSet<MonitoringServerInfo>(oldMonitoringStructureInfo.Servers);
                     var intersectServers =
-                        monitoringServersInHeap.Intersect(hashSetOldMonitoringInfo);
+                        newServers.Intersect(hashSetOldMonitoringInfo);
 
                     foreach (var intersectServer in intersectServers)
                     {
@@ -152,18 +152,18 @@ namespace MiroNex.Settings
         private void FillServersInfo()
         {
             _servers.Clear();
-            foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+            foreach (var monitoringStructureInfo in _monitoringServersInfo)
             {
-                foreach (var oldMonitoringServerInfo in oldMonitoringStructureInfo.Servers)
-                    _servers.Add(oldMonitoringServerInfo.ServerId);
+                foreach (var serverInfo in monitoringStructureInfo.Servers)
+                    _servers.Add(serverInfo.ServerId);
             }
 
             var serverListInfo = "Servers list: ";
-            var systemId = 1;
-            foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+            var systemNumber = 1;
+            foreach (var monitoringStructureInfo in _monitoringServersInfo)
             {
-                serverListInfo += $"\n\tsystem: {systemId}";
-                foreach (var serverInfo in oldMonitoringStructureInfo.Servers)
+                serverListInfo += $"\n\tsystem: {systemNumber}";
+                foreach (var serverInfo in monitoringStructureInfo.Servers)
                 {
                     serverListInfo += $"\n\t\tserver name: {serverInfo.ServerName}, id: {serverInfo.ServerId}, ip: {serverInfo.ServerIp}";
 
@@ -181,12 +181,12 @@ namespace MiroNex.Settings
         {
             lock (_locker)
             {
-                foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+                foreach (var monitoringStructureInfo in _monitoringServersInfo)
                 {
-                    foreach (var oldMonitoringServerInfo in oldMonitoringStructureInfo.Servers)
+                    foreach (var serverInfo in monitoringStructureInfo.Servers)
                     {
-                        if (oldMonitoringServerInfo.ServerId == id)
-                            return oldMonitoringServerInfo;
+                        if (serverInfo.ServerId == id)
+                            return serverInfo;
                     }
                 }
 
@@ -198,15 +198,15 @@ namespace MiroNex.Settings
         {
             lock (_locker)
             {
-                foreach (var oldMonitoringStructureInfo in _monitoringServersInfo)
+                foreach (var monitoringStructureInfo in _monitoringServersInfo)
                 {
-                    foreach (var serverProblemInfo in oldMonitoringStructureInfo.Servers)
+                    foreach (var serverInfo in monitoringStructureInfo.Servers)
                     {
                         //camera
-                        foreach (var cameraProblemInfo in serverProblemInfo.CameraInfos)
+                        foreach (var cameraInfo in serverInfo.CameraInfos)
                         {
-                            if (cameraProblemInfo.CameraId == id)
-                                return cameraProblemInfo;
+                            if (cameraInfo.CameraId == id)
+                                return cameraInfo;
                         }
                     }
                 }

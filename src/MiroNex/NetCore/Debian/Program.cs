@@ -7,9 +7,9 @@ namespace MiroNex.NetCore.Debian
     {
         static void Main(string[] args)
         {
-            KestrelServer s = new KestrelServer();
+            KestrelServer server = new KestrelServer();
             // Start calls Run, so this blocks until the host shuts down.
-            s.Start(8889);
+            server.Start(MonitoringGlobals.WebAppPort);
         }
     }
 }
