@@ -5,6 +5,6 @@ namespace Authentication
         /// <summary>
         /// Following the Try pattern, salt is meaningful only when this returns true.
         /// </summary>
-        public bool TryGetCredentials(string hash, string password, int encryptype, out string salt);
+        public bool TryGetCredentials(string hash, string password, int encryptionType, out string salt);
     }
 }

@@ -7,6 +7,6 @@ namespace Authentication
     /// </summary>
     public interface IRequestHandler<in TContext>
     {
-        public Task HandleAsync(string login, string pass, TContext _DB);
+        public Task HandleAsync(string login, string pass, TContext context);
     }
 }

@@ -96,8 +96,8 @@ namespace MiroNex.Common
             var serverName = _monitoringStructureProvider.GetServerNameById(notification.ServerId);
             var serverIp = _monitoringStructureProvider.GetServerIpById(notification.ServerId);
             var serverDescr = new Problem(Guid.Empty, new object[] { serverName, serverIp });
-            var serverDescription = serverDescr.GetLozalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
-            var mailDescription = notification.GetLozalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
+            var serverDescription = serverDescr.GetLocalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
+            var mailDescription = notification.GetLocalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
             var mailBody = serverDescription +"\n" + mailDescription;
             return mailBody;
         }

@@ -92,7 +92,7 @@ namespace MiroNex.Controllers
 
             foreach (var problem in problems)
             {
-                var result = problem.GetLozalizedDescription(filter.LanguageLocale) + "\t";
+                var result = problem.GetLocalizedDescription(filter.LanguageLocale) + "\t";
                 var servername = _monitoringStructureProvider.GetServerNameById(problem.ServerId);
 
                 allBrowserNotification.Add(new BrowserProblems(problem.Id, result, problem.TimeUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss"),  servername, problem.AutoIncId, problem.TimeUtc)); 

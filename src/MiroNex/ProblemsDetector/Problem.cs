@@ -52,7 +52,7 @@ namespace MiroNex.ProblemsDetector
         /// Для того чтобы локализовать проблу, нужно в ProblemIdentifiers.cs добавить её GUID, а text описания проблемы добавить в ".resx", использую этот GUID в качестве ключа. 
         /// </summary>
         /// <returns>Локализованное описание для данной проблемы</returns>
-        public string GetLozalizedDescription(string locale)
+        public string GetLocalizedDescription(string locale)
         {
             Dictionary<Guid, string> dicForLocale;
             var hasDictionary =

@@ -34,7 +34,7 @@ public class WindowsServiceManager
     /// </summary>
     public void Start(string[] args)
     {
-        ProcessLineCommandArgs(args);
+        ProcessCommandLineArgs(args);
 
         if (_install) InstallService();
 
@@ -46,7 +46,7 @@ public class WindowsServiceManager
     /// Matching is exact and case-sensitive. Unknown arguments are ignored, and repeating a flag
     /// changes nothing.
     /// </summary>
-    public void ProcessLineCommandArgs(string[] args)
+    public void ProcessCommandLineArgs(string[] args)
     {
         for (var i = 0; i < args.Length; i++)
         {
