@@ -98,8 +98,7 @@ namespace MiroNex.Common
             var serverDescr = new Problem(Guid.Empty, new object[] { serverName, serverIp });
             var serverDescription = serverDescr.GetLocalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
             var mailDescription = notification.GetLocalizedDescription(_settingsProvider.GetEmailSettings().LanguageLocale);
-            var mailBody = serverDescription +"\n" + mailDescription;
-            return mailBody;
+            return serverDescription +"\n" + mailDescription;
         }
 
         private string GetEmailSubject(Problem notification)
@@ -110,8 +109,7 @@ namespace MiroNex.Common
             var problemType = notification.ProblemId;
             if (_camerasTypes.Contains(problemType))
                 problemType = ProblemIdentifiers.MainVideoErrorId;
-            var mailSubject = translatedSubjects[problemType];
-            return mailSubject;
+            return translatedSubjects[problemType];
         }
 
         private void SendMessageFromUsersSmtpServerUseMailKit(Problem notification, EmailSettings settings)
@@ -196,8 +194,7 @@ namespace MiroNex.Common
                 stream.Flush();
             }
 
-            var response = (HttpWebResponse) request.GetResponse();
-            return response;
+            return (HttpWebResponse) request.GetResponse();
         }
 
         private void SendYandexMessage(Problem notification, EmailSettings settings)
@@ -234,8 +231,7 @@ namespace MiroNex.Common
                 Body = GetEmailMessageBody(notification),
                 BodyEncoding = Encoding.UTF8
             };
-            var mimeMessage = (MimeMessage)mailMessage;
-            return mimeMessage;
+            return (MimeMessage)mailMessage;
         }
         
         private async Task<bool> RefreshYandexToken(EmailSettings settings)

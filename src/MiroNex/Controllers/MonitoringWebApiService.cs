@@ -47,8 +47,7 @@ namespace MiroNex.Controllers
 
         public string GetLanguage()
         {
-            var language = _settingsProvider.GetLanguage();
-            return language;
+            return _settingsProvider.GetLanguage();
         }
 
         public void SaveMonitoringInfo(WorkstationInfo monitoringInfo)
@@ -58,8 +57,7 @@ namespace MiroNex.Controllers
 
         public TotalMonitoringInfo GetAllInfo()
         {
-            var monitoringInfo = _totalMonitoringInfoProvider.GetTotalMonitoringInfo();
-            return monitoringInfo;
+            return _totalMonitoringInfoProvider.GetTotalMonitoringInfo();
         }
 
         public void SaveMonitoringServers(MonitoringStructureInfo monitoringStructureInfo)
@@ -69,8 +67,7 @@ namespace MiroNex.Controllers
 
         public EmailSettings GetEmailSettings()
         {
-            var emailSettings = _settingsProvider.GetEmailSettings();
-            return emailSettings;
+            return _settingsProvider.GetEmailSettings();
         }
 
         public void SetEmailSettings(EmailSettings emailSettings)

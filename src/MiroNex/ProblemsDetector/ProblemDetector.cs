@@ -87,8 +87,7 @@ namespace MiroNex.ProblemsDetector
 
          var serverInfo = new ServerProblemInfo(cameraInfos, serverId, _monitoringStructureProvider, _problemsProvider, _totalMonitoringInfoProvider);
 
-         var computerProblemInfo = new ComputerProblemInfo(serverInfo, serverId, _monitoringStructureProvider, _problemsProvider, _totalMonitoringInfoProvider);
-         return computerProblemInfo;
+         return new ComputerProblemInfo(serverInfo, serverId, _monitoringStructureProvider, _problemsProvider, _totalMonitoringInfoProvider);
       }
    }
 }

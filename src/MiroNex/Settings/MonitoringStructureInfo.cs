@@ -67,9 +67,7 @@ namespace MiroNex.Settings
 
         public override int GetHashCode()
         {
-            var hashCode = ServerId.GetHashCode();
-
-            return hashCode;
+            return ServerId.GetHashCode();
         }
     }
 
