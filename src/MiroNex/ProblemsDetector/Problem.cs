@@ -48,8 +48,8 @@ namespace MiroNex.ProblemsDetector
         }
 
         /// <summary>
-        /// Для локализации используется файл "ProblemsDescriptionRu.resx" и ProblemIdentifiers.cs
-        /// Для того чтобы локализовать проблу, нужно в ProblemIdentifiers.cs добавить её GUID, а text описания проблемы добавить в ".resx", использую этот GUID в качестве ключа. 
+        /// Для локализации используется файл "Translate/MonitoringTranslate.json" и ProblemIdentifiers.cs
+        /// Для того чтобы локализовать проблу, нужно в ProblemIdentifiers.cs добавить её GUID, а text описания проблемы добавить в "MonitoringTranslate.json", использую этот GUID в качестве ключа. 
         /// </summary>
         /// <returns>Локализованное описание для данной проблемы</returns>
         public string GetLocalizedDescription(string locale)
