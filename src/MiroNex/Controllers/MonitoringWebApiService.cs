@@ -89,10 +89,10 @@ namespace MiroNex.Controllers
 
             foreach (var problem in problems)
             {
-                var result = problem.GetLocalizedDescription(filter.LanguageLocale) + "\t";
+                var description = problem.GetLocalizedDescription(filter.LanguageLocale) + "\t";
                 var servername = _monitoringStructureProvider.GetServerNameById(problem.ServerId);
 
-                allBrowserNotification.Add(new BrowserProblems(problem.Id, result, problem.TimeUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss"),  servername, problem.AutoIncId, problem.TimeUtc)); 
+                allBrowserNotification.Add(new BrowserProblems(problem.Id, description, problem.TimeUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm:ss"),  servername, problem.AutoIncId, problem.TimeUtc)); 
             }
 
             allBrowserNotification = allBrowserNotification.OrderByDescending(o => o.Index).ThenByDescending(o => o.TimeUtc).ToList();

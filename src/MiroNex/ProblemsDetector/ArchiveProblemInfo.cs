@@ -47,9 +47,9 @@ namespace MiroNex.ProblemsDetector
         }
 
         private void CheckErrorType(Guid serverId, ArchiveProblemInfoType type,
-            ServerMonitoringInfo mi)
+            ServerMonitoringInfo monitoringInfo)
         {
-            var isNewErrorStatusArchive = ArchiveProblemInfoTypeHelper.IsTypeErrorInList(type, mi.Problems.ArchiveErrors);
+            var isNewErrorStatusArchive = ArchiveProblemInfoTypeHelper.IsTypeErrorInList(type, monitoringInfo.Problems.ArchiveErrors);
             if (IsErrorStatus || Type != type || !isNewErrorStatusArchive)
                 return;
 

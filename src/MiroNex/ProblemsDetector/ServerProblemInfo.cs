@@ -16,7 +16,7 @@ namespace MiroNex.ProblemsDetector
 
         public Guid ServerId { get; }
         public List<CameraProblemInfo> Cameras { get; }
-        public List<ArchiveProblemInfo> ArchiveProblemInfo { get; }
+        public List<ArchiveProblemInfo> ArchiveProblemInfos { get; }
 
         public ServerProblemInfo(List<CameraProblemInfo> cameras, Guid serverId, IMonitoringStructureProvider monitoringStructureProvider,
                                  IProblemsProvider problemsProvider, ITotalMonitoringInfoProvider totalMonitoringInfoProvider)
@@ -26,7 +26,7 @@ namespace MiroNex.ProblemsDetector
             _totalMonitoringInfoProvider = totalMonitoringInfoProvider;
             Cameras = cameras;
             ServerId = serverId;
-            ArchiveProblemInfo = new List<ArchiveProblemInfo>()
+            ArchiveProblemInfos = new List<ArchiveProblemInfo>()
             {
                new ArchiveProblemInfo(ArchiveProblemInfoType.ErrorAllDrives, monitoringStructureProvider, _problemsProvider),
                new ArchiveProblemInfo(ArchiveProblemInfoType.ErrorDb, monitoringStructureProvider, _problemsProvider),
@@ -81,7 +81,7 @@ namespace MiroNex.ProblemsDetector
 
         private void CheckArchiveServerProblems(ServerMonitoringInfo monitoringInfo)
         {
-            foreach (var info in ArchiveProblemInfo)
+            foreach (var info in ArchiveProblemInfos)
                 info.CheckArchiveProblems(this, monitoringInfo);
         }
 
