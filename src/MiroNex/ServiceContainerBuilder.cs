@@ -8,7 +8,6 @@ using MiroNex.Controllers;
 using MiroNex.ProblemsDetector;
 using MiroNex.Settings;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace MiroNex
